@@ -30,6 +30,14 @@ namespace MultiPlug.Ext.CFX.Diagnostics
                 Source = (uint)EventSources.Endpoint,
                 StringFormat = "{0}",
                 Type = EventLogEntryType.Information
+            },
+
+            new EventLogDefinition
+            {
+                Code = (uint)EventCodes.Error,
+                Source = (uint)EventSources.Endpoint,
+                StringFormat = "{0}",
+                Type = EventLogEntryType.Error
             }
         };
     }

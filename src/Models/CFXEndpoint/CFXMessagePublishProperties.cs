@@ -109,7 +109,8 @@ namespace MultiPlug.Ext.CFX.Models.CFXEndpoint
         public string MessageTypeName { get; set; }
 
         /// <summary>
-        /// Not a data member, so it is rebuilt only when MessageType is set, not after a reload.
+        /// Not a data member; rebuilt whenever MessageType is set, which UpdateProperties also does
+        /// after a reload.
         /// </summary>
         public MessageTypeProperty[] MessageTypeProperties { get; set; } 
 

@@ -67,8 +67,8 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.CFXEndpoint
             CFXMessagePublish[] cFXMessages = new CFXMessagePublish[0];
             if (theModel.MessageType != null)
             {
-                // Posted message types carry only a name; the new objects have no guid, type or
-                // subscriptions, and they replace the endpoint's current messages.
+                // Posted message types carry only a name; UpdateProperties merges them by name
+                // into the endpoint's current messages.
                 cFXMessages = theModel.MessageType.Select(m => new CFXMessagePublish { Properties = new CFXMessagePublishProperties { MessageTypeName = m } }).ToArray();
             }
 
@@ -95,6 +95,23 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.CFXEndpoint
                 StatusCode = HttpStatusCode.MovedPermanently,
                 Location = Context.Referrer
             };
+        }
+
+        /// <summary>
+        /// Removes one message type, with its subscriptions, from its endpoint.
+        /// </summary>
+        public Response Delete(MessagePublishDelete theModel)
+        {
+            var endpointComponent = Core.Instance.CFXEndpoints.FirstOrDefault(endpoint => endpoint.Guid == theModel.EndpointId);
+            var message = endpointComponent?.Messages.FirstOrDefault(m => m.Properties.Guid == theModel.MessagePublishId);
+
+            if (message == null)
+            {
+                return new Response { StatusCode = HttpStatusCode.NotFound };
+            }
+
+            endpointComponent.Messages = endpointComponent.Messages.Where(m => m != message).ToArray();
+            return new Response { StatusCode = HttpStatusCode.OK };
         }
     }
 }

@@ -67,5 +67,16 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.Home
                 Location = Context.Referrer
             };
         }
+
+        /// <summary>
+        /// Removes and disposes one endpoint; an unknown guid is a 404.
+        /// </summary>
+        public Response Delete(string id)
+        {
+            return new Response
+            {
+                StatusCode = Core.Instance.RemoveCFXEndpoint(id) ? System.Net.HttpStatusCode.OK : System.Net.HttpStatusCode.NotFound
+            };
+        }
     }
 }
