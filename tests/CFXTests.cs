@@ -166,13 +166,15 @@ public class CFXTests
     public async Task AnEventPublishesItsMessageAndABadValueSendsNothing()
     {
         string Channel = Queue();
-        Load($$$"""{"CFXEndpoints":[{"Guid":"tx","Handle":"line","Url":"{{{Broker}}}","Username":"guest","Password":"guest","PublishChannels":["{{{Channel}}}"], "Messages":[{"Properties":{"MessageTypeName":"Work Completed","Subscriptions":[{"Guid":"s","Id":"{{{Channel}}}"}]}}]}]}""");
+        var Message = Load($$$"""{"CFXEndpoints":[{"Guid":"tx","Handle":"line","Url":"{{{Broker}}}","Username":"guest","Password":"guest","PublishChannels":["{{{Channel}}}"], "Messages":[{"Properties":{"MessageTypeName":"Work Completed","Subscriptions":[{"Guid":"s","Id":"{{{Channel}}}"}]}}]}]}""").Single().Messages.Single();
         s_Extension.Start();
+        // One subscription came with the saved data, the other is added while running.
+        await Call("POST", "/cfxmessagepublish", $"id={Message.Properties.Guid}&EventId=bad");
         var Connection = new Connection(new Address("amqp://guest:guest@127.0.0.1:5672"));
         var Receiver = new ReceiverLink(new Session(Connection), "test", Channel);
 
         await Call("POST", "/event", $"id={Channel}&TransactionID=0f8fad5b-d9cb-469f-a165-70867728950e&Result=failed");
-        await Call("POST", "/event", $"id={Channel}&Result=unknown");
+        await Call("POST", "/event", "id=bad&Result=unknown");
         var Received = JsonDocument.Parse((string)Receiver.Receive(TimeSpan.FromSeconds(5)).Body).RootElement;
         var Nothing = Receiver.Receive(TimeSpan.FromSeconds(1));
         Connection.Close();
