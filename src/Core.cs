@@ -98,8 +98,8 @@ namespace MultiPlug.Ext.CFX
         }
 
         /// <summary>
-        /// Endpoints whose Url already appears in the list are skipped, so posting the same Url
-        /// twice adds it only once. An empty input changes nothing.
+        /// Endpoints whose Url already appears in the list or earlier in the input are skipped, so
+        /// posting the same Url twice adds it only once. An empty input changes nothing.
         /// </summary>
         internal void AddEndpoint(CFXEndpointProperties[] theNewEndpoints)
         {
@@ -111,8 +111,8 @@ namespace MultiPlug.Ext.CFX
 
                 foreach (var EndpointProperties in theNewEndpoints)
                 {
-                    // Check if we have alread this endpoint in the list
-                    var item = CFXEndpoints.FirstOrDefault(Lane => Lane.Url == EndpointProperties.Url);
+                    // Check if we have alread this endpoint in the list or in this input
+                    var item = CFXEndpoints.Concat(components).FirstOrDefault(Lane => Lane.Url == EndpointProperties.Url);
                     if (item == null)
                     {
                         hasUpdatedList = true;

@@ -135,12 +135,18 @@ public class CFXTests
         Assert.Contains("href=\"about\"", (await Call("GET", "/about")).Body);
     }
 
+    public class Node { public Node Parent { get; set; } }
+
     [Fact]
     public void MessageTypeIsDescribedWithNestedClassesAndEnumMembers()
     {
         var Properties = new CFXMessagePublishProperties { MessageType = typeof(CFX.ResourcePerformance.FaultOccurred) };
         Assert.Equal(new[] { "Fault Occurred", "Fault", "FaultSeverity" }, Properties.MessageTypeProperties.Select(p => p.Name));
         Assert.Contains(Properties.MessageTypeProperties[2].Types, c => c.Name == "Major" && c.Type == "2");
+        // A type that refers back to itself is described once, and the walk ends.
+        var Cyclic = Task.Run(() => new CFXMessagePublishProperties { MessageType = typeof(Node) }.MessageTypeProperties);
+        Assert.True(Cyclic.Wait(5000));
+        Assert.Equal(new[] { "Node" }, Cyclic.Result.Select(p => p.Name));
 
         Assert.Equal("Work Started", MessageTypes.AddSpacesToSentence("WorkStarted", true));
         Assert.Equal("CFX Message", MessageTypes.AddSpacesToSentence("CFXMessage", true));

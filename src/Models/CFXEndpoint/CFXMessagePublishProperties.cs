@@ -42,6 +42,9 @@ namespace MultiPlug.Ext.CFX.Models.CFXEndpoint
 
                 List<MessageTypeChildren> container = new List<MessageTypeChildren>();
 
+                // Every type queued so far, the root included, so each is described once.
+                List<Type> Seen = new List<System.Type> { value };
+
                 foreach (PropertyInfo M in value.GetProperties())
                 {
                     container.Add( new MessageTypeChildren { Name = M.Name, Type = M.PropertyType.Name });
@@ -50,8 +53,9 @@ namespace MultiPlug.Ext.CFX.Models.CFXEndpoint
                     // left out because they are classes but are shown as plain values.
                     if (M.PropertyType.IsEnum || (M.PropertyType.IsClass && !M.PropertyType.IsPrimitive && M.PropertyType != typeof(string)))
                     {
-                        if(!Types.Contains(M.PropertyType))
+                        if(!Seen.Contains(M.PropertyType))
                         {
+                            Seen.Add(M.PropertyType);
                             Types.Add(M.PropertyType);
                         }
                     }
@@ -61,10 +65,9 @@ namespace MultiPlug.Ext.CFX.Models.CFXEndpoint
                 // later entries use the bare type name.
                 Model.Add(new MessageTypeProperty { Name = MessageTypeName, Types = container.ToArray() });
 
-                // Breadth-first walk, one level of nested types per pass. Duplicates are only
-                // removed within a pass, so a type reached at several depths is listed again each
-                // time, and a type that refers back to itself, directly or through others, keeps
-                // the loop from ending.
+                // Breadth-first walk, one level of nested types per pass. A type already seen is not
+                // queued again, so one reached at several depths is listed once and a type that
+                // refers back to itself, directly or through others, ends the walk.
                 while (Types.Any())
                 {
                     List<Type> NextPass = Types;
@@ -78,8 +81,9 @@ namespace MultiPlug.Ext.CFX.Models.CFXEndpoint
 
                             if (M.PropertyType.IsEnum || (M.PropertyType.IsClass && !M.PropertyType.IsPrimitive && M.PropertyType != typeof(string)))
                             {
-                                if (!Types.Contains(M.PropertyType))
+                                if (!Seen.Contains(M.PropertyType))
                                 {
+                                    Seen.Add(M.PropertyType);
                                     Types.Add(M.PropertyType);
                                 }
                             }
