@@ -54,9 +54,9 @@ namespace MultiPlug.Ext.CFX
             {
                 List<Subscription> subscriptions = new List<Subscription>();
 
-                foreach (CFXEndpointComponent EndpoitComponent in Core.Instance.CFXEndpoints)
+                foreach (CFXEndpointComponent EndpointComponent in Core.Instance.CFXEndpoints)
                 {
-                    foreach (CFXMessagePublish Message in EndpoitComponent.Messages)
+                    foreach (CFXMessagePublish Message in EndpointComponent.Messages)
                     {
                         if (Message?.Properties?.Subscriptions != null)
                         {

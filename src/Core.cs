@@ -111,8 +111,8 @@ namespace MultiPlug.Ext.CFX
 
                 foreach (var EndpointProperties in theNewEndpoints)
                 {
-                    // Check if we have alread this endpoint in the list or in this input
-                    var item = CFXEndpoints.Concat(components).FirstOrDefault(Lane => Lane.Url == EndpointProperties.Url);
+                    // Check if we already have this endpoint in the list or in this input
+                    var item = CFXEndpoints.Concat(components).FirstOrDefault(endpoint => endpoint.Url == EndpointProperties.Url);
                     if (item == null)
                     {
                         hasUpdatedList = true;

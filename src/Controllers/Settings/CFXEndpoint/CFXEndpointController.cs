@@ -64,12 +64,12 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.CFXEndpoint
         {
             var endpointComponent = Core.Instance.CFXEndpoints.FirstOrDefault(endpoint => endpoint.Guid == theModel.Guid);
 
-            CFXMessagePublish[] cFXMessages = new CFXMessagePublish[0];
+            CFXMessagePublish[] messages = new CFXMessagePublish[0];
             if (theModel.MessageType != null)
             {
                 // Posted message types carry only a name; UpdateProperties merges them by name
                 // into the endpoint's current messages.
-                cFXMessages = theModel.MessageType.Select(m => new CFXMessagePublish { Properties = new CFXMessagePublishProperties { MessageTypeName = m } }).ToArray();
+                messages = theModel.MessageType.Select(m => new CFXMessagePublish { Properties = new CFXMessagePublishProperties { MessageTypeName = m } }).ToArray();
             }
 
             if (endpointComponent != null)
@@ -86,7 +86,7 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.CFXEndpoint
                     PublishChannels = theModel.PublishChannels,
                     SubscribeChannels = theModel.SubscribeChannels,
 
-                    Messages = cFXMessages
+                    Messages = messages
                 });
             }
 
