@@ -17,15 +17,12 @@ namespace MultiPlug.Ext.CFX.Controllers.Settings.Home
         {
             // The endpoint components are handed to the view as properties, so the page shows
             // their live values.
-            var list = from aE in Core.Instance.CFXEndpoints
-                       select aE;
-
             return new Response
             {
                 Model = new Models.Settings.Home
                 {
                     Guid = string.Empty,
-                    Endpoints = new List<CFXEndpointProperties>(list).ToArray(),
+                    Endpoints = Core.Instance.CFXEndpoints.ToArray<CFXEndpointProperties>(),
                     MachineName = Core.Instance.MachineName
                 },
 
